@@ -52,11 +52,16 @@ static short check_slot(int Slot)
     return (Slot >= 0 && Slot < SLOTS && initialized[Slot]) ? ERR_OK : ERR_SLOT;
 }
 
+static short check_channel(int Channel)
+{
+    return (Channel >= 0 && Channel < CHANNELS) ? ERR_OK : ERR_CHANNEL;
+}
+
 static short check(int Slot, int Channel)
 {
     if (check_slot(Slot) != ERR_OK)
         return ERR_SLOT;
-    return (Channel >= 0 && Channel < CHANNELS) ? ERR_OK : ERR_CHANNEL;
+    return check_channel(Channel);
 }
 
 // The Sim functions stand for signals on the card's inputs, so they need the card, not an Init.
@@ -64,7 +69,7 @@ static short check_card(int Slot, int Channel)
 {
     if (Slot != CARD_SLOT)
         return ERR_SLOT;
-    return (Channel >= 0 && Channel < CHANNELS) ? ERR_OK : ERR_CHANNEL;
+    return check_channel(Channel);
 }
 
 short pac_i8084W_GetLibVersion(void)
@@ -305,24 +310,27 @@ short pac_i8084W_GetEdgeDetectMode(int Slot, int Channel, int *EdgeMode)
     return err;
 }
 
-short pac_i8084W_EepWriteWord(int Slot, int Addr, int Value)
+static short check_eep(int Slot, int Addr)
 {
     if (check_slot(Slot) != ERR_OK)
         return ERR_SLOT;
-    if (Addr < 0 || Addr >= EEP_WORDS)
-        return ERR_ADDR;
-    eeprom[Addr] = (unsigned short)(Value & 0xffff);
-    return ERR_OK;
+    return (Addr >= 0 && Addr < EEP_WORDS) ? ERR_OK : ERR_ADDR;
+}
+
+short pac_i8084W_EepWriteWord(int Slot, int Addr, int Value)
+{
+    short err = check_eep(Slot, Addr);
+    if (err == ERR_OK)
+        eeprom[Addr] = (unsigned short)(Value & 0xffff);
+    return err;
 }
 
 short pac_i8084W_EepReadWord(int Slot, int Addr, int *Value)
 {
-    if (check_slot(Slot) != ERR_OK)
-        return ERR_SLOT;
-    if (Addr < 0 || Addr >= EEP_WORDS)
-        return ERR_ADDR;
-    *Value = eeprom[Addr];
-    return ERR_OK;
+    short err = check_eep(Slot, Addr);
+    if (err == ERR_OK)
+        *Value = eeprom[Addr];
+    return err;
 }
 
 // Signed pulses on a channel's input, added to its count.
