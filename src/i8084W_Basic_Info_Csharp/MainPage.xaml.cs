@@ -162,6 +162,7 @@ namespace i8084W_Basic_Info_Csharp
             if (slot == -1)
             {
                 await messageDialog.ShowAsync();
+                return;
             }
             for (index = 0; index < 8; index++)
             {
@@ -198,6 +199,7 @@ namespace i8084W_Basic_Info_Csharp
             if (slot == -1)
             {
                 await messageDialog.ShowAsync();
+                return;
             }
             for (index = 0; index < 8; index++)
             {
@@ -262,6 +264,7 @@ namespace i8084W_Basic_Info_Csharp
             if (slot == -1)
             {
                 await messageDialog.ShowAsync();
+                return;
             }
             for (index = 0; index < 8; index++)
             {

@@ -120,7 +120,7 @@ namespace pac8084WNet
             Encoding unicode = Encoding.Unicode;
             byte[] unicodeBytes = Encoding.Convert(Encoding.ASCII, Encoding.Unicode, b);
 
-            return unicode.GetString(unicodeBytes, 0, b.Length);
+            return unicode.GetString(unicodeBytes, 0, unicodeBytes.Length).TrimEnd('\0');
         }
 
         //Convert Byte array to a String
