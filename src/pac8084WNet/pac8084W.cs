@@ -10,7 +10,7 @@ namespace pac8084WNet
         /// Every entry point is bound to the x64 build of the native library, so the app has to run
         /// as an x64 process for these calls to resolve.
         /// </summary>
-        private class LANNOTRA
+        private class NativeMethods
         {
             //---pac_i8084W_UWP_x64.dll---//
             [DllImport("pac_i8084W_UWP_x64.dll")]
@@ -82,13 +82,13 @@ namespace pac8084WNet
 
         public static short LibVersion()
         {
-            return LANNOTRA.pac_i8084W_GetLibVersion();
+            return NativeMethods.pac_i8084W_GetLibVersion();
 
         }
 
         public static short FirmwareVersion(int slot, ref short firmware)
         {
-            return LANNOTRA.pac_i8084W_GetFirmwareVersion(slot, ref firmware);
+            return NativeMethods.pac_i8084W_GetFirmwareVersion(slot, ref firmware);
         }
 
         public static string LibDate()
@@ -97,13 +97,13 @@ namespace pac8084WNet
             // zero if nothing is written.
             byte[] lib_Date = new Byte[32];
 
-            LANNOTRA.pac_i8084W_GetLibDate(lib_Date);
+            NativeMethods.pac_i8084W_GetLibDate(lib_Date);
             return AscArr2Str(lib_Date);
         }
 
         public static short Init(int slot)
         {
-            return LANNOTRA.pac_i8084W_InitDriver(slot);
+            return NativeMethods.pac_i8084W_InitDriver(slot);
         }
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace pac8084WNet
 
         public static short SetChannelMode(int Slot, int Channel, short Mode)
         {
-            return LANNOTRA.pac_i8084W_SetChannelMode(Slot, Channel, Mode);
+            return NativeMethods.pac_i8084W_SetChannelMode(Slot, Channel, Mode);
         }
 
         public static short ReadChannelMode(int Slot, int Channel, ref short Mode)
@@ -140,14 +140,14 @@ namespace pac8084WNet
             // 0xFFFF becomes -1 and 0x8000 becomes -32768, so callers comparing against mode
             // constants must allow for negative values.
             int mode = 0;
-            short errorcode = LANNOTRA.pac_i8084W_ReadChannelMode(Slot, Channel, ref mode);
+            short errorcode = NativeMethods.pac_i8084W_ReadChannelMode(Slot, Channel, ref mode);
             Mode = (short)(mode & 0xffff);
             return errorcode;
         }
 
         public static void RecoverDefaultSetting(int Slot)
         {
-            LANNOTRA.pac_i8084W_RecoverDefaultSetting(Slot);
+            NativeMethods.pac_i8084W_RecoverDefaultSetting(Slot);
         }
 
         public static short ReadPulseDir(int Slot, int Channel, ref int Cnt32U, ref short Overflow)
@@ -155,7 +155,7 @@ namespace pac8084WNet
             // Only the low 16 bits of the overflow count are kept, and the result is read as
             // signed. A raw 40000 comes back as -25536.
             int overflow = 0;
-            short errorcode = LANNOTRA.pac_i8084W_ReadCntPulseDir(Slot, Channel, ref Cnt32U, ref overflow);
+            short errorcode = NativeMethods.pac_i8084W_ReadCntPulseDir(Slot, Channel, ref Cnt32U, ref overflow);
             Overflow = (short)(overflow & 0xffff);
             return errorcode;
         }
@@ -163,19 +163,19 @@ namespace pac8084WNet
         public static short ReadUpDown(int Slot, int Channel, ref int Cnt32U, ref short Overflow)
         {
             int overflow = 0;
-            short errorcode = LANNOTRA.pac_i8084W_ReadCntUpDown(Slot, Channel, ref Cnt32U, ref overflow);
+            short errorcode = NativeMethods.pac_i8084W_ReadCntUpDown(Slot, Channel, ref Cnt32U, ref overflow);
             Overflow = (short)(overflow & 0xffff);
             return errorcode;
         }
 
         public static short ReadFreq(int Slot, int Channel, ref uint Freq)
         {
-            return LANNOTRA.pac_i8084W_ReadFreq(Slot, Channel, ref Freq);
+            return NativeMethods.pac_i8084W_ReadFreq(Slot, Channel, ref Freq);
         }
 
         public static short ReadFreqFloat(int Slot, int Channel, ref float Freq)
         {
-            return LANNOTRA.pac_i8084W_ReadFreq_Float(Slot, Channel, ref Freq);
+            return NativeMethods.pac_i8084W_ReadFreq_Float(Slot, Channel, ref Freq);
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace pac8084WNet
             // The overflow count is masked to 16 bits and kept unsigned, so it spans 0 to 65535.
             // The other counter readers return it signed instead.
             int overflow = 0;
-            short errorcode = LANNOTRA.pac_i8084W_ReadCntUp(Slot, Channel, ref Cnt32U, ref overflow);
+            short errorcode = NativeMethods.pac_i8084W_ReadCntUp(Slot, Channel, ref Cnt32U, ref overflow);
             OverFlow = (ushort)(overflow & 0xffff);
             return errorcode;
         }
@@ -195,7 +195,7 @@ namespace pac8084WNet
         public static short ReadABPhase(int Slot, int Channel, ref int Cnt32U, ref short Overflow)
         {
             int overflow = 0;
-            short errorcode = LANNOTRA.pac_i8084W_ReadCntABPhase(Slot, Channel, ref Cnt32U, ref overflow);
+            short errorcode = NativeMethods.pac_i8084W_ReadCntABPhase(Slot, Channel, ref Cnt32U, ref overflow);
             Overflow = (short)(overflow & 0xffff);
             return errorcode;
         }
@@ -205,7 +205,7 @@ namespace pac8084WNet
         /// </summary>
         public static void ClrCnt(int Slot, int Channel)
         {
-            LANNOTRA.pac_i8084W_ClrCnt(Slot, Channel);
+            NativeMethods.pac_i8084W_ClrCnt(Slot, Channel);
         }
 
         /// <summary>
@@ -213,13 +213,13 @@ namespace pac8084WNet
         /// </summary>
         public static void ClrAllCnt(int Slot)
         {
-            LANNOTRA.pac_i8084W_ClrCnt_All(Slot);
+            NativeMethods.pac_i8084W_ClrCnt_All(Slot);
         }
 
         public static short ReadXor(int Slot, int Channel, ref short XorReg)
         {
             int xor_reg = 0;
-            short errorcode = LANNOTRA.pac_i8084W_ReadXorRegister(Slot, Channel, ref xor_reg);
+            short errorcode = NativeMethods.pac_i8084W_ReadXorRegister(Slot, Channel, ref xor_reg);
             // The upper 16 bits of the register value are dropped before it reaches the caller.
             XorReg = (short)(xor_reg & 0xffff);
             return errorcode;
@@ -227,17 +227,17 @@ namespace pac8084WNet
 
         public static short SetXor(int Slot, int Channel, short XorReg)
         {
-            return LANNOTRA.pac_i8084W_SetXorRegister(Slot, Channel, XorReg);
+            return NativeMethods.pac_i8084W_SetXorRegister(Slot, Channel, XorReg);
         }
 
         public static short ReadLowPassFilter_Us(int Slot, int Channel, ref ushort Us)
         {
-            return LANNOTRA.pac_i8084W_ReadLowPassFilter_Us(Slot, Channel, ref Us);
+            return NativeMethods.pac_i8084W_ReadLowPassFilter_Us(Slot, Channel, ref Us);
         }
 
         public static short SetLowPassFilter_Us(int Slot, int Channel, ushort Us)
         {
-            return LANNOTRA.pac_i8084W_SetLowPassFilter_Us(Slot, Channel, Us);
+            return NativeMethods.pac_i8084W_SetLowPassFilter_Us(Slot, Channel, Us);
         }
 
         /// <summary>
@@ -247,13 +247,13 @@ namespace pac8084WNet
         public static void ReadLowPassFilter_Status(int Slot, int Channel, ref short Status)
         {
             int status = 0;
-            LANNOTRA.pac_i8084W_ReadLowPassFilter_Status(Slot, Channel, ref status);
+            NativeMethods.pac_i8084W_ReadLowPassFilter_Status(Slot, Channel, ref status);
             Status = (short)(status & 0xffff);
         }
 
         public static void SetLowPassFilter_Status(int Slot, int Channel, short Status)
         {
-            LANNOTRA.pac_i8084W_SetLowPassFilter_Status(Slot, Channel, Status);
+            NativeMethods.pac_i8084W_SetLowPassFilter_Status(Slot, Channel, Status);
         }
 
         /// <summary>
@@ -262,13 +262,13 @@ namespace pac8084WNet
         public static void ReadFreqMode(int Slot, int Channel, ref short Mode)
         {
             int mode = 0;
-            LANNOTRA.pac_i8084W_ReadFreqMode(Slot, Channel, ref mode);
+            NativeMethods.pac_i8084W_ReadFreqMode(Slot, Channel, ref mode);
             Mode = (short)(mode & 0xffff);
         }
 
         public static void SetFreqMode(int Slot, int Channel, short Mode)
         {
-            LANNOTRA.pac_i8084W_SetFreqMode(Slot, Channel, Mode);
+            NativeMethods.pac_i8084W_SetFreqMode(Slot, Channel, Mode);
         }
 
         /// <summary>
@@ -277,18 +277,18 @@ namespace pac8084WNet
         /// </summary>
         public static ushort ReadFreqTimeoutValue(int Slot, int Channel)
         {
-            return LANNOTRA.pac_i8084W_ReadFreqTimeoutValue(Slot, Channel);
+            return NativeMethods.pac_i8084W_ReadFreqTimeoutValue(Slot, Channel);
         }
 
         public static void SetFreqTimeoutValue(int Slot, int Channel, ushort TimeOutValue)
         {
-            LANNOTRA.pac_i8084W_SetFreqTimeoutValue(Slot, Channel, TimeOutValue);
+            NativeMethods.pac_i8084W_SetFreqTimeoutValue(Slot, Channel, TimeOutValue);
         }
 
         public static short ReadDI_Xor(int Slot, ref short DI)
         {
             int di = 0;
-            short errorcode = LANNOTRA.pac_i8084W_ReadDI_Xor(Slot, ref di);
+            short errorcode = NativeMethods.pac_i8084W_ReadDI_Xor(Slot, ref di);
             // The digital input state is truncated to 16 bits, which covers the eight channel bits
             // with room to spare.
             DI = (short)(di & 0xffff);
@@ -298,7 +298,7 @@ namespace pac8084WNet
         public static short ReadDI_XorLPF(int Slot, ref short DI)
         {
             int di = 0;
-            short errorcode = LANNOTRA.pac_i8084W_ReadDI_XorLPF(Slot, ref di);
+            short errorcode = NativeMethods.pac_i8084W_ReadDI_XorLPF(Slot, ref di);
             DI = (short)(di & 0xffff);
             return errorcode;
         }
@@ -309,7 +309,7 @@ namespace pac8084WNet
         public static void GetEdgeMode(int Slot, int Channel, ref short Mode)
         {
             int mode = 0;
-            LANNOTRA.pac_i8084W_GetEdgeDetectMode(Slot, Channel, ref mode);
+            NativeMethods.pac_i8084W_GetEdgeDetectMode(Slot, Channel, ref mode);
             Mode = (short)(mode & 0xffff);
         }
 
@@ -317,20 +317,20 @@ namespace pac8084WNet
         {
             // The short is widened to int with its sign kept, so -1 reaches the card as
             // 0xFFFFFFFF.
-            LANNOTRA.pac_i8084W_SetEdgeDetectMode(Slot, Channel, Mode);
+            NativeMethods.pac_i8084W_SetEdgeDetectMode(Slot, Channel, Mode);
         }
 
         public static short WriteEEP(int slot, int addr, short data)
         {
             // The data is sign-extended to int, so a negative word such as -1 is passed as
             // 0xFFFFFFFF rather than 0x0000FFFF.
-            return LANNOTRA.pac_i8084W_EepWriteWord(slot, addr, data);
+            return NativeMethods.pac_i8084W_EepWriteWord(slot, addr, data);
         }
 
         public static short ReadEEP(int slot, int addr, ref short data)
         {
             int data_value = 0;
-            short errorcode = LANNOTRA.pac_i8084W_EepReadWord(slot, addr, ref data_value);
+            short errorcode = NativeMethods.pac_i8084W_EepReadWord(slot, addr, ref data_value);
             // This cast has no mask, but in the default unchecked context it keeps the same low 16
             // bits as the masked casts elsewhere.
             data = (short)data_value;
