@@ -79,14 +79,14 @@ namespace i8084W_Basic_Info_Csharp
             }
         }
         /// <summary>
-        /// Couples channels in pairs (0-1, 2-3, 4-6, 6-7). Pulse/Dir, Up/Down and A/B Phase use
+        /// Couples channels in pairs (0-1, 2-3, 4-5, 6-7). Pulse/Dir, Up/Down and A/B Phase use
         /// both inputs of a pair, so the odd channel is driven from the even one. Frequency and Up
         /// Counter give each channel its own controls.
         /// </summary>
         private void Mode_cbx_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             short index;
-            short mode = 0;
+            short channel = 0;
 
             ComboBox ms = sender as ComboBox;
             for (index = 0; index < 8; index++)
@@ -95,7 +95,7 @@ namespace i8084W_Basic_Info_Csharp
                 // the channel number.
                 if (mode_cbx[index].Name == ms.Name)
                 {
-                    mode = index;
+                    channel = index;
                     break;
                 }
             }
@@ -105,49 +105,49 @@ namespace i8084W_Basic_Info_Csharp
                 case 0:
                 case 1:
                 case 4:
-                    if (mode % 2 == 0)
+                    if (channel % 2 == 0)
                     {
                         // Setting the partner's SelectedIndex raises this handler again for the
                         // odd channel, which takes the else branch. It stops there because
                         // SelectionChanged only fires when the index actually changes.
-                        mode_cbx[mode + 1].IsEnabled = false;
-                        mode_cbx[mode + 1].SelectedIndex = ms.SelectedIndex;
-                        set_btn[mode + 1].IsEnabled = false;
-                        value_txt[mode + 1].IsEnabled = false;
-                        value_txt[mode].Text = "--";
-                        over_txt[mode + 1].IsEnabled = false;
-                        over_txt[mode].Text = "--";
-                        read_btn[mode + 1].IsEnabled = false;
-                        clear_btn[mode + 1].IsEnabled = false;
+                        mode_cbx[channel + 1].IsEnabled = false;
+                        mode_cbx[channel + 1].SelectedIndex = ms.SelectedIndex;
+                        set_btn[channel + 1].IsEnabled = false;
+                        value_txt[channel + 1].IsEnabled = false;
+                        value_txt[channel].Text = "--";
+                        over_txt[channel + 1].IsEnabled = false;
+                        over_txt[channel].Text = "--";
+                        read_btn[channel + 1].IsEnabled = false;
+                        clear_btn[channel + 1].IsEnabled = false;
                     }
                     else
                     {
                         // A paired mode picked on an odd channel is pushed back to its even
                         // partner, which then takes the even branch.
-                        mode_cbx[mode].IsEnabled = false;
-                        mode_cbx[mode - 1].SelectedIndex = ms.SelectedIndex;
-                        set_btn[mode].IsEnabled = false;
-                        value_txt[mode].IsEnabled = false;
-                        value_txt[mode].Text = "--";
-                        over_txt[mode].IsEnabled = false;
-                        over_txt[mode].Text = "--";
-                        read_btn[mode].IsEnabled = false;
-                        clear_btn[mode].IsEnabled = false;
+                        mode_cbx[channel].IsEnabled = false;
+                        mode_cbx[channel - 1].SelectedIndex = ms.SelectedIndex;
+                        set_btn[channel].IsEnabled = false;
+                        value_txt[channel].IsEnabled = false;
+                        value_txt[channel].Text = "--";
+                        over_txt[channel].IsEnabled = false;
+                        over_txt[channel].Text = "--";
+                        read_btn[channel].IsEnabled = false;
+                        clear_btn[channel].IsEnabled = false;
                     }
                     break;
                 case 2:
                 case 3:
                     // Only an even channel re-enables its partner. When an odd channel picks one
                     // of these modes, its partner stays unchanged.
-                    if (mode % 2 == 0)
+                    if (channel % 2 == 0)
                     {
-                        mode_cbx[mode + 1].IsEnabled = true;
-                        mode_cbx[mode + 1].SelectedIndex = ms.SelectedIndex;
-                        set_btn[mode + 1].IsEnabled = true;
-                        value_txt[mode + 1].IsEnabled = true;
-                        over_txt[mode + 1].IsEnabled = true;
-                        read_btn[mode + 1].IsEnabled = true;
-                        clear_btn[mode + 1].IsEnabled = true;
+                        mode_cbx[channel + 1].IsEnabled = true;
+                        mode_cbx[channel + 1].SelectedIndex = ms.SelectedIndex;
+                        set_btn[channel + 1].IsEnabled = true;
+                        value_txt[channel + 1].IsEnabled = true;
+                        over_txt[channel + 1].IsEnabled = true;
+                        read_btn[channel + 1].IsEnabled = true;
+                        clear_btn[channel + 1].IsEnabled = true;
                     }
                     break;
 
