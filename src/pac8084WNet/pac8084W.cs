@@ -117,10 +117,9 @@ namespace pac8084WNet
         //Transform an ASCII byte array into a String
         private static String AscArr2Str(byte[] b)
         {
-            Encoding unicode = Encoding.Unicode;
             byte[] unicodeBytes = Encoding.Convert(Encoding.ASCII, Encoding.Unicode, b);
 
-            return unicode.GetString(unicodeBytes, 0, unicodeBytes.Length).TrimEnd('\0');
+            return Encoding.Unicode.GetString(unicodeBytes, 0, unicodeBytes.Length).TrimEnd('\0');
         }
 
         //Convert Byte array to a String
